@@ -245,17 +245,17 @@ public class LevelCompleted2Controller : MonoBehaviour
 		// Rounding can make adjacent limits equal on small cube counts; each is bumped by one to
 		// keep them increasing from star 5 to star 1. Example: 3 cubes on an easy level give 2, 2,
 		// 2, 2, 2 and become 2, 3, 4, 5, 6.
-		if (durationForStar4 == durationForStar5){
-			durationForStar4 ++;
+		if (durationForStar4 <= durationForStar5){
+			durationForStar4 = durationForStar5 + 1;
 		}
-		if (durationForStar3 == durationForStar4){
-			durationForStar3 ++;
+		if (durationForStar3 <= durationForStar4){
+			durationForStar3 = durationForStar4 + 1;
 		}
-		if (durationForStar2 == durationForStar3){
-			durationForStar2 ++;
+		if (durationForStar2 <= durationForStar3){
+			durationForStar2 = durationForStar3 + 1;
 		}
-		if (durationForStar1 == durationForStar2){
-			durationForStar1 ++;
+		if (durationForStar1 <= durationForStar2){
+			durationForStar1 = durationForStar2 + 1;
 		}
 		
 		
