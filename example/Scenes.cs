@@ -171,7 +171,7 @@ public static class Scenes
 		levels.m_levelImages = new GameObject[2];
 		for (int page = 0; page < 2; ++page)
 		{
-			GameObject image = Shown("Page" + (page + 1), null, 8 * page, 0, 0.5f, 7, 7.5f, "Page");
+			GameObject image = Shown("Page" + (page + 1), null, 8 * page, 0, 0.5f, 8, 7.5f, "Page");
 			image.AddComponent<BoxCollider>();
 			for (int i = 0; i < 6; ++i)
 			{

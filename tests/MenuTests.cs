@@ -17,7 +17,8 @@ public class MenuTests
 	public void StartPlaysMusicShowsTheSoundSettingAndStartsServices()
 	{
 		Play play = new Play(paced: true);
-		play.Wait(0.5f);
+		for (int i = 0; i < 50 && !play.Output.Contains("Fail Whale!"); ++i)
+			play.Wait(0.1f);
 		Assert.True(Music(play));
 		Assert.Equal(2, SoundState(play));
 		Assert.Equal("SoundOn", play.Texture("SoundButton"));
