@@ -123,6 +123,8 @@ public class Host
 			for (Transform t = obj.transform.parent; t != null; t = t.parent)
 				line.Append("  ");
 			line.Append(obj.name);
+			if (obj.GetComponent<Camera>() != null)
+				line.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0}, {2:0.0})", obj.transform.position.x, obj.transform.position.y, obj.transform.position.z));
 			TextMesh textMesh = obj.GetComponent<TextMesh>();
 			if (textMesh != null)
 				line.Append(" text \"" + textMesh.text.Replace("\n", " ") + "\"");
