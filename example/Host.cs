@@ -124,7 +124,7 @@ public class Host
 				line.Append("  ");
 			line.Append(obj.name);
 			if (obj.GetComponent<Camera>() != null)
-				line.Append(string.Format(CultureInfo.InvariantCulture, " at ({0:0.0}, {1:0.0}, {2:0.0})", obj.transform.position.x, obj.transform.position.y, obj.transform.position.z));
+				line.Append(" at " + obj.transform.position);
 			TextMesh textMesh = obj.GetComponent<TextMesh>();
 			if (textMesh != null)
 				line.Append(" text \"" + textMesh.text.Replace("\n", " ") + "\"");

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (not Unity's code): the vector, rotation and ray types the game uses.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -60,7 +61,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return string.Format("({0:F1}, {1:F1}, {2:F1})", x, y, z);
+			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 		}
 	}
 
