@@ -634,7 +634,6 @@ public class GameController : MonoBehaviour, LevelInfo
 		for (int i = 0; i < buttons.Length; ++ i)
 		{
 			buttons[i].GetComponent<ButtonState>().TouchUp();
-			break;
 		}
 		
 		previousX = -100;
@@ -646,7 +645,6 @@ public class GameController : MonoBehaviour, LevelInfo
 		for (int i = 0; i < buttons.Length; ++ i)
 		{
 			buttons[i].GetComponent<ButtonState>().TouchUp();
-			break;
 		}
 		
 		previousX = -100;
@@ -765,9 +763,9 @@ public class GameController : MonoBehaviour, LevelInfo
 					
 					// cube
 					str += ":cube:" + (box.m_bActive ? 1 : 0);
-					str += "_" + box.m_cube.transform.position.x;
-					str += "_" + box.m_cube.transform.position.y;
-					str += "_" + box.m_cube.transform.position.z;
+					str += "_" + box.m_cube.transform.position.x.ToString(System.Globalization.CultureInfo.InvariantCulture);
+					str += "_" + box.m_cube.transform.position.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
+					str += "_" + box.m_cube.transform.position.z.ToString(System.Globalization.CultureInfo.InvariantCulture);
 					str += "_" + i;
 					str += "_" + j;
 					str += "_" + k;
@@ -842,9 +840,9 @@ public class GameController : MonoBehaviour, LevelInfo
 					{	
 						Box box = new Box();
 						box.m_bActive 	= (System.Convert.ToInt32(strs4[0]) == 1) ? true : false;
-						double x		= System.Convert.ToDouble(strs4[1]);
-						double y		= System.Convert.ToDouble(strs4[2]);
-						double z		= System.Convert.ToDouble(strs4[3]);
+						double x		= System.Convert.ToDouble(strs4[1], System.Globalization.CultureInfo.InvariantCulture);
+						double y		= System.Convert.ToDouble(strs4[2], System.Globalization.CultureInfo.InvariantCulture);
+						double z		= System.Convert.ToDouble(strs4[3], System.Globalization.CultureInfo.InvariantCulture);
 						box.m_cube		= (GameObject)Instantiate(m_boxPrefab, new Vector3((float)x, (float)y, (float)z), m_boxPrefab.transform.rotation);
 						box.m_row		= System.Convert.ToInt32(strs4[4]);
 						box.m_subrow		= System.Convert.ToInt32(strs4[5]);

@@ -450,7 +450,6 @@ public class LevelsController : MonoBehaviour
 		for(int i = 0; i < buttonss.Length; ++i)
 		{
 			buttonss[i].GetComponent<ButtonState>().TouchUp();
-			break;
 		}
 	}
 	

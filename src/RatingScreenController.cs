@@ -99,6 +99,7 @@ public class RatingScreenController : MonoBehaviour {
 				{
 					// Gives this container its own material before its texture is set.
 					Material newMaterial = new Material(appGO.renderer.material);
+					Destroy(appGO.renderer.material);
 	                appGO.renderer.material = newMaterial;
 					
                     appGO.renderer.material.mainTexture = app.m_imageTexture2D;
@@ -163,6 +164,7 @@ public class RatingScreenController : MonoBehaviour {
 	
 	void Update () 
 	{
+		CheckAndUpdateApps();
 	
 		// Escape (Back on Android) resumes whichever paused controller exists and closes this
 		// screen.

@@ -116,7 +116,7 @@ public class TGAds {
 								yield return null;
 							}
 							
-							app.m_imageTexture2D = imageWWW.texture;
+							app.m_imageTexture2D = imageWWW.isDone ? imageWWW.texture : null;
 							
 							m_apps.Add(app);
 							

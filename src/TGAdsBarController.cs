@@ -91,6 +91,7 @@ public class TGAdsBarController : MonoBehaviour {
 					if (app.m_imageTexture2D != null)
 					{
                         Material newMat = new Material(buttonGO.renderer.material);
+                        Destroy(buttonGO.renderer.material);
     					buttonGO.renderer.material = newMat;
     					
 	    				buttonGO.renderer.material.mainTexture = app.m_imageTexture2D;

@@ -1,8 +1,12 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -120,6 +124,54 @@ public class AdsTests : IDisposable
 		{
 			silent.Stop();
 		}
+	}
+
+	[Fact]
+	public void AnImageThatDoesNotComeWithin3SecondsLeavesItsAppWithoutOne()
+	{
+		TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+		server.Start();
+		Task.Run(() =>
+		{
+			using (TcpClient client = server.AcceptTcpClient())
+			{
+				NetworkStream stream = client.GetStream();
+				StreamReader request = new StreamReader(stream);
+				while (request.ReadLine() != "")
+				{
+				}
+				byte[] body = Encoding.UTF8.GetBytes("{\"Data\":[{\"PID\":\"1\",\"Package_Name\":\"com.example.slow\",\"ApplicationLink\":\"link\",\"Title\":\"Slow\",\"Message\":\"\",\"ImageUrl\":\"http://belravan.example/slow.png\"}]}");
+				stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n"));
+				stream.Write(body);
+			}
+		});
+		try
+		{
+			Play play = new Play(paced: true, proxy: "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port);
+			for (int i = 0; i < 100 && !TGAds.SharedTGAds().m_bAdsReady; ++i)
+				play.Wait(0.1f);
+			Assert.True(TGAds.SharedTGAds().m_bAdsReady);
+			Assert.Equal("Slow", play.Text("AppTitle1"));
+			Assert.Null(play.Texture("AppImage1"));
+		}
+		finally
+		{
+			server.Stop();
+		}
+	}
+
+	[Fact]
+	public void TheRatingScreenFillsAppsThatComeAfterItOpens()
+	{
+		Play play = WithApps(3, true);
+		ArrayList apps = TGAds.SharedTGAds().m_apps;
+		ArrayList later = new ArrayList(apps.GetRange(1, 2));
+		apps.RemoveRange(1, 2);
+		play.Key(KeyCode.Escape);
+		play.Wait(0.05f);
+		apps.AddRange(later);
+		play.Wait(0.2f);
+		Assert.Equal(3, Engine.Active().Count(o => o.name == "Title1" && o.GetComponent<TextMesh>().text != ""));
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -121,6 +122,17 @@ public class GameTests
 	}
 
 	[Fact]
+	public void AButtonLeftBeforeTheReleaseDoesNotActOnALaterOne()
+	{
+		Play play = new Play();
+		play.StartLevel("Button0_1");
+		Vector3 help = Camera.main.WorldToScreenPoint(play.Find("HelpButton").transform.position);
+		play.Host.Drag(help.x, help.y, 200);
+		play.Host.Drag(help.x + 200, help.y, -200);
+		Assert.Null(play.Find("HelpScreen(Clone)"));
+	}
+
+	[Fact]
 	public void HelpButtonPausesUntilBack()
 	{
 		Play play = new Play();
@@ -188,7 +200,16 @@ public class GameTests
 	[Fact]
 	public void ALevelFilesTextComesBackThroughGetAsString()
 	{
-		Assert.Equal(File.ReadAllText(LevelFile(5)).Replace("\n", ""), Load(new Play(), 5));
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(File.ReadAllText(LevelFile(5)).Replace("\n", ""), Load(new Play(), 5));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

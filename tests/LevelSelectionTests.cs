@@ -126,6 +126,16 @@ public class LevelSelectionTests
 	}
 
 	[Fact]
+	public void BackLeftBeforeTheReleaseDoesNotActOnALaterOne()
+	{
+		Play play = AtLevelSelection();
+		Vector3 back = Camera.main.WorldToScreenPoint(play.Find("BackButton").transform.position);
+		play.Host.Drag(back.x, back.y, 300);
+		play.Host.Drag(back.x + 300, back.y, -300);
+		Assert.Equal("LevelSelection", Engine.SceneName);
+	}
+
+	[Fact]
 	public void CreatePlaysTheScenesGridAsLevel0()
 	{
 		Play play = new Play(fromScene: true);

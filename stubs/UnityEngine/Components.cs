@@ -317,12 +317,14 @@ namespace UnityEngine
 		public string text { get { return m_task.IsCompletedSuccessfully ? System.Text.Encoding.UTF8.GetString(m_task.Result) : string.Empty; } }
 
 		/// <summary>
-		/// The image when a PNG came, else null.
+		/// The image when a PNG came, else null. As in Unity, asking before the download is done throws.
 		/// </summary>
 		public Texture2D texture
 		{
 			get
 			{
+				if (!m_task.IsCompleted)
+					throw new InvalidOperationException("WWW is not ready downloading yet");
 				byte[] png = { 0x89, (byte)'P', (byte)'N', (byte)'G' };
 				if (!m_task.IsCompletedSuccessfully || m_task.Result.Length < 4 || !m_task.Result.AsSpan(0, 4).SequenceEqual(png))
 					return null;
