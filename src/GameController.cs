@@ -88,10 +88,10 @@ public class GameController : MonoBehaviour, LevelInfo
 			// pos
 			Vector3 dirFromCenter = Camera.main.transform.position.normalized;
 			Vector3 pos = Camera.main.transform.position - dirFromCenter;
-			GameObject pauseScreenPrefab = ((GameObject)Instantiate(m_helpScreen, Camera.main.transform.position, Camera.main.transform.rotation * m_helpScreen.transform.rotation));
+			GameObject helpScreenPrefab = ((GameObject)Instantiate(m_helpScreen, Camera.main.transform.position, Camera.main.transform.rotation * m_helpScreen.transform.rotation));
 			// The screen is spawned at the camera and moved forward along its own facing axis, so
 			// it always appears in front of the current view.
-			pauseScreenPrefab.transform.Translate(0, 0, m_zPauseScreenFarFromCamera);
+			helpScreenPrefab.transform.Translate(0, 0, m_zPauseScreenFarFromCamera);
 		}
 		
 	}
@@ -652,21 +652,19 @@ public class GameController : MonoBehaviour, LevelInfo
 	
 	void CheckForGameOver()
 	{
-		// The flag is set as soon as any cube is still visible. Game over happens only when the
-		// loop finds none.
-		bool bAllInactive = false;
+		bool bAnyActive = false;
 		for (int i = 0; i < m_activeCubes.Count; ++ i)
 		{
 			Box box = (Box)m_activeCubes[i];
 			if (box.m_cube.activeSelf)
 			{
-				bAllInactive = true;
+				bAnyActive = true;
 				break;
 			}
 		}
 		
 		// check for game over
-		if (!bAllInactive)
+		if (!bAnyActive)
 		{
 			ShowGameOver();
 		}
@@ -723,8 +721,8 @@ public class GameController : MonoBehaviour, LevelInfo
 		// pos
 		Vector3 dirFromCenter = Camera.main.transform.position.normalized;
 		Vector3 pos = Camera.main.transform.position - dirFromCenter;
-		GameObject pauseScreenPrefab = ((GameObject)Instantiate(m_levelFailedPrefab, Camera.main.transform.position, Camera.main.transform.rotation * m_levelFailedPrefab.transform.rotation));
-		pauseScreenPrefab.transform.Translate(0, m_xFarFromCameraForRating, 0);
+		GameObject levelFailedPrefab = ((GameObject)Instantiate(m_levelFailedPrefab, Camera.main.transform.position, Camera.main.transform.rotation * m_levelFailedPrefab.transform.rotation));
+		levelFailedPrefab.transform.Translate(0, m_xFarFromCameraForRating, 0);
 		
 	}
 	

@@ -124,8 +124,8 @@ public class HelpScreenController : MonoBehaviour
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttons.Length; i++) 
 		{
-			ButtonState buttonState2 = buttons[i].GetComponent<ButtonState>();
-			buttonState2.TouchUp();
+			ButtonState buttonState = buttons[i].GetComponent<ButtonState>();
+			buttonState.TouchUp();
 		}
 	}
 	
@@ -134,8 +134,8 @@ public class HelpScreenController : MonoBehaviour
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttons.Length; i++) 
 		{
-			ButtonState buttonState2 = buttons[i].GetComponent<ButtonState>();
-			buttonState2.TouchUp();
+			ButtonState buttonState = buttons[i].GetComponent<ButtonState>();
+			buttonState.TouchUp();
 		}
 	}
 }

@@ -161,8 +161,8 @@ public class LevelCompleted2Controller : MonoBehaviour
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttons.Length; i++) 
 		{
-			ButtonState buttonState2 = buttons[i].GetComponent<ButtonState>();
-			buttonState2.TouchUp();
+			ButtonState buttonState = buttons[i].GetComponent<ButtonState>();
+			buttonState.TouchUp();
 		}
 	}
 	
@@ -171,8 +171,8 @@ public class LevelCompleted2Controller : MonoBehaviour
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttons.Length; i++) 
 		{
-			ButtonState buttonState2 = buttons[i].GetComponent<ButtonState>();
-			buttonState2.TouchUp();
+			ButtonState buttonState = buttons[i].GetComponent<ButtonState>();
+			buttonState.TouchUp();
 		}
 	}
 	

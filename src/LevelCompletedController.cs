@@ -104,8 +104,8 @@ public class LevelCompletedController : MonoBehaviour
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttons.Length; i++) 
 		{
-			ButtonState buttonState2 = buttons[i].GetComponent<ButtonState>();
-			buttonState2.TouchUp();
+			ButtonState buttonState = buttons[i].GetComponent<ButtonState>();
+			buttonState.TouchUp();
 		}
 	}
 	
@@ -114,8 +114,8 @@ public class LevelCompletedController : MonoBehaviour
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttons.Length; i++) 
 		{
-			ButtonState buttonState2 = buttons[i].GetComponent<ButtonState>();
-			buttonState2.TouchUp();
+			ButtonState buttonState = buttons[i].GetComponent<ButtonState>();
+			buttonState.TouchUp();
 		}
 	}
 	

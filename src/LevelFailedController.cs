@@ -100,8 +100,8 @@ public class LevelFailedController : MonoBehaviour
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttons.Length; i++) 
 		{
-			ButtonState buttonState2 = buttons[i].GetComponent<ButtonState>();
-			buttonState2.TouchUp();
+			ButtonState buttonState = buttons[i].GetComponent<ButtonState>();
+			buttonState.TouchUp();
 		}
 	}
 	
@@ -110,8 +110,8 @@ public class LevelFailedController : MonoBehaviour
 		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
 		for (int i = 0; i < buttons.Length; i++) 
 		{
-			ButtonState buttonState2 = buttons[i].GetComponent<ButtonState>();
-			buttonState2.TouchUp();
+			ButtonState buttonState = buttons[i].GetComponent<ButtonState>();
+			buttonState.TouchUp();
 		}
 	}
 	

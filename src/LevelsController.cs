@@ -55,8 +55,8 @@ public class LevelsController : MonoBehaviour
 		int n =0;
         // The saved pack progress only applies when pack 1 is selected; otherwise n stays 0 and
         // the first page is shown.
-        int page = PreviewLabs.PlayerPrefs.GetInt("LevelsPack", 1);
-        if(page == 1)
+        int pack = PreviewLabs.PlayerPrefs.GetInt("LevelsPack", 1);
+        if(pack == 1)
         {
              n = PreviewLabs.PlayerPrefs.GetInt("LevelsPack1", 0);
         }
@@ -446,10 +446,10 @@ public class LevelsController : MonoBehaviour
 
 		}
 
-		GameObject[] buttonss = GameObject.FindGameObjectsWithTag("Button");
-		for(int i = 0; i < buttonss.Length; ++i)
+		GameObject[] buttons = GameObject.FindGameObjectsWithTag("Button");
+		for(int i = 0; i < buttons.Length; ++i)
 		{
-			buttonss[i].GetComponent<ButtonState>().TouchUp();
+			buttons[i].GetComponent<ButtonState>().TouchUp();
 		}
 	}
 	

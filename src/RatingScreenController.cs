@@ -142,19 +142,19 @@ public class RatingScreenController : MonoBehaviour {
 							
 				// check if all the images are loaded
 				
-			bool b = false;
+			bool bImageMissing = false;
 			// Any container still flagged 0 keeps m_bPopulated false, so later calls fill the
 			// containers again.
 			for (int k=0;k<m_allButtonImages.Count;k++)
 			{
 				if ((int)m_allButtonImages[k]==0)
 				{
-					b= true;
+					bImageMissing = true;
 					break;
 				}
 			}
 			
-			if (!b)
+			if (!bImageMissing)
 			{
 				m_bPopulated  = true;
 			}

@@ -74,18 +74,18 @@ public class TGAds {
                     m_apps.Clear();
 
 	                // extract apps and save in app list.
-	                for(int levelNumber = 0; levelNumber < allApps.Count; levelNumber++)
+	                for(int appIndex = 0; appIndex < allApps.Count; appIndex++)
 	                {
-						var levelInfo = (IDictionary)allApps[levelNumber];
-						if (null != levelInfo)
+						var appInfo = (IDictionary)allApps[appIndex];
+						if (null != appInfo)
 						{
 							TGApp app = new TGApp();
 							
-							app.m_pid = (string)levelInfo["PID"];
+							app.m_pid = (string)appInfo["PID"];
 							
-							app.m_packagename = (string)levelInfo["Package_Name"];
+							app.m_packagename = (string)appInfo["Package_Name"];
 
-							app.m_applink = (string)levelInfo["ApplicationLink"];
+							app.m_applink = (string)appInfo["ApplicationLink"];
 							
 							if (Utilities.GetPackageName() == app.m_packagename)
 							{
@@ -99,11 +99,11 @@ public class TGAds {
 								continue;
 							}
 
-							app.m_title = (string)levelInfo["Title"];
+							app.m_title = (string)appInfo["Title"];
 
-							app.m_description = (string)levelInfo["Message"];
+							app.m_description = (string)appInfo["Message"];
 								
-							app.m_imageLink = (string)levelInfo["ImageUrl"];
+							app.m_imageLink = (string)appInfo["ImageUrl"];
 
 							// download image
 							WWW imageWWW = new WWW(app.m_imageLink);
@@ -132,10 +132,10 @@ public class TGAds {
 								}
 							}
 							
-							GameObject controller1 = GameObject.FindGameObjectWithTag("TGAdsBar");
-							if (controller1)
+							GameObject adsBar = GameObject.FindGameObjectWithTag("TGAdsBar");
+							if (adsBar)
 							{
-								controller1.GetComponent<TGAdsBarController>().UpdateAds();
+								adsBar.GetComponent<TGAdsBarController>().UpdateAds();
 							}
 						}
 					}
