@@ -85,9 +85,6 @@ public class GameController : MonoBehaviour, LevelInfo
 			m_bPause = true;
 			
 			// instantiate the help screen and place it infront of the camera
-			// pos
-			Vector3 dirFromCenter = Camera.main.transform.position.normalized;
-			Vector3 pos = Camera.main.transform.position - dirFromCenter;
 			GameObject helpScreenPrefab = ((GameObject)Instantiate(m_helpScreen, Camera.main.transform.position, Camera.main.transform.rotation * m_helpScreen.transform.rotation));
 			// The screen is spawned at the camera and moved forward along its own facing axis, so
 			// it always appears in front of the current view.
@@ -111,9 +108,6 @@ public class GameController : MonoBehaviour, LevelInfo
 			// -----------------------------------------------------
 			// if apps are loaded - load the one with their advertisments
 			// instantiate the rating screen and place it infront of the camera
-			// pos
-			Vector3 dirFromCenter = Camera.main.transform.position.normalized;
-			Vector3 pos = Camera.main.transform.position - dirFromCenter;
 			// Picks which rating screen to show by whether any apps were loaded. The two prefabs
 			// use different vertical offsets.
 			if (TGAds.SharedTGAds().m_apps.Count > 0)
@@ -596,9 +590,6 @@ public class GameController : MonoBehaviour, LevelInfo
 					if (hit.transform.name == "PauseButton")
 					{
 						// instantiate the pause screen and place it infront of the camera
-						// pos
-						Vector3 dirFromCenter = Camera.main.transform.position.normalized;
-						Vector3 pos = Camera.main.transform.position - dirFromCenter;
 						GameObject pauseScreenPrefab = ((GameObject)Instantiate(m_pauseScreen, Camera.main.transform.position, Camera.main.transform.rotation * m_pauseScreen.transform.rotation));
 						pauseScreenPrefab.transform.Translate(0, 0, m_zPauseScreenFarFromCamera);
 						m_bPause = true;
@@ -606,10 +597,7 @@ public class GameController : MonoBehaviour, LevelInfo
 					else if (hit.transform.name == "HelpButton")
 					{
 						// instantiate the help screen and place it infront of the camera
-						// pos
 						m_bPause = true;
-						Vector3 dirFromCenter = Camera.main.transform.position.normalized;
-						Vector3 pos = Camera.main.transform.position - dirFromCenter;
 						GameObject helpScreenPrefab = ((GameObject)Instantiate(m_helpScreen, Camera.main.transform.position, Camera.main.transform.rotation * m_helpScreen.transform.rotation));
 						helpScreenPrefab.transform.Translate(0, 0, m_zPauseScreenFarFromCamera);
 						
@@ -681,11 +669,11 @@ public class GameController : MonoBehaviour, LevelInfo
 		m_bGameOver = true;
 		
 		// stop sound
-		((AudioSource)audio).Stop();
+		audio.Stop();
 		
 		// player saves
 		PreviewLabs.PlayerPrefs.SetInt("TimeTaken", (int)m_timeElapsed);
-		PreviewLabs.PlayerPrefs.SetInt("ActiveCubes", (int)m_activeCubesCount);
+		PreviewLabs.PlayerPrefs.SetInt("ActiveCubes", m_activeCubesCount);
 		
 		// save player level state -------------
 		int pack = PreviewLabs.PlayerPrefs.GetInt("LevelsPack",1);
@@ -705,9 +693,6 @@ public class GameController : MonoBehaviour, LevelInfo
 		
 		
 		// instantiate the level completed screen and place it infront of the camera
-		// pos
-		Vector3 dirFromCenter = Camera.main.transform.position.normalized;
-		Vector3 pos = Camera.main.transform.position - dirFromCenter;
 		GameObject levelCompletedPrefab = ((GameObject)Instantiate(m_levelCompletedPrefab, Camera.main.transform.position, Camera.main.transform.rotation * m_levelCompletedPrefab.transform.rotation));
 		levelCompletedPrefab.transform.Translate(0, 0, m_zPauseScreenFarFromCamera);
 	}
@@ -718,9 +703,6 @@ public class GameController : MonoBehaviour, LevelInfo
 		m_bGameOver = true;
 		
 		// instantiate the level failed screen and place it infront of the camera
-		// pos
-		Vector3 dirFromCenter = Camera.main.transform.position.normalized;
-		Vector3 pos = Camera.main.transform.position - dirFromCenter;
 		GameObject levelFailedPrefab = ((GameObject)Instantiate(m_levelFailedPrefab, Camera.main.transform.position, Camera.main.transform.rotation * m_levelFailedPrefab.transform.rotation));
 		levelFailedPrefab.transform.Translate(0, m_xFarFromCameraForRating, 0);
 		
@@ -884,11 +866,11 @@ public class GameController : MonoBehaviour, LevelInfo
 	{
 		if (SoundManager.IsSoundEnabled())
 		{
-			((AudioSource)audio).Play();
+			audio.Play();
 		}
 		else
 		{
-			((AudioSource)audio).Stop();
+			audio.Stop();
 		}
 		
 	}

@@ -197,7 +197,7 @@ public class LevelCompleted2Controller : MonoBehaviour
 		m_message.text = string.Empty;
 		
 		int timeElapsed =  PreviewLabs.PlayerPrefs.GetInt("TimeTaken", 0);
-		int activeCubes = PreviewLabs.PlayerPrefs.GetInt("ActiveCubes", 0);;
+		int activeCubes = PreviewLabs.PlayerPrefs.GetInt("ActiveCubes", 0);
 		int currentLevel = PreviewLabs.PlayerPrefs.GetInt("CurrentLevel", 1);
 			
 		int durationForStar5 = 0;
@@ -213,33 +213,33 @@ public class LevelCompleted2Controller : MonoBehaviour
 		{
 			// Star limits are a percentage of the cube count, using integer division, e.g. 20
 			// cubes on an easy level give 14, 16, 17, 18 and 19.
-			durationForStar5 = (int)((activeCubes * 70) / 100);
-			durationForStar4 = (int)((activeCubes * 80) / 100);
-			durationForStar3 = (int)((activeCubes * 85) / 100);
-			durationForStar2 = (int)((activeCubes * 90) / 100);
-			durationForStar1 = (int)((activeCubes * 95) / 100);	
+			durationForStar5 = (activeCubes * 70) / 100;
+			durationForStar4 = (activeCubes * 80) / 100;
+			durationForStar3 = (activeCubes * 85) / 100;
+			durationForStar2 = (activeCubes * 90) / 100;
+			durationForStar1 = (activeCubes * 95) / 100;	
 		}
 		//
 		// Meduim
 		//
 		else if (currentLevel >=  11 && currentLevel <= 20)
 		{
-			durationForStar5 = (int)((activeCubes * 60) / 100);
-			durationForStar4 = (int)((activeCubes * 65) / 100);
-			durationForStar3 = (int)((activeCubes * 75) / 100);
-			durationForStar2 = (int)((activeCubes * 85) / 100);
-			durationForStar1 = (int)((activeCubes * 95) / 100);
+			durationForStar5 = (activeCubes * 60) / 100;
+			durationForStar4 = (activeCubes * 65) / 100;
+			durationForStar3 = (activeCubes * 75) / 100;
+			durationForStar2 = (activeCubes * 85) / 100;
+			durationForStar1 = (activeCubes * 95) / 100;
 		}
 		//
 		// Hard
 		//
 		else 
 		{
-			durationForStar5 = (int)((activeCubes * 50) / 100);
-			durationForStar4 = (int)((activeCubes  * 60) / 100);
-			durationForStar3 = (int)((activeCubes  * 70) / 100);
-			durationForStar2 = (int)((activeCubes  * 85) / 100);
-			durationForStar1 = (int)((activeCubes  * 95) / 100);
+			durationForStar5 = (activeCubes * 50) / 100;
+			durationForStar4 = (activeCubes  * 60) / 100;
+			durationForStar3 = (activeCubes  * 70) / 100;
+			durationForStar2 = (activeCubes  * 85) / 100;
+			durationForStar1 = (activeCubes  * 95) / 100;
 		}	
 					
 		// Rounding can make adjacent limits equal on small cube counts; each is bumped by one to

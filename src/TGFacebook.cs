@@ -121,12 +121,11 @@ public class TGFacebook : MonoBehaviour
 
 	void CallFBFeed()
 	{
-        string caption = FeedLinkCaption;
         FB.Feed(
 			FeedToId,
 			FeedActionLink,
 			FeedActionName,
-			caption, 
+			FeedLinkCaption, 
 			String.Empty,
 			FeedPicture,
 			String.Empty,
